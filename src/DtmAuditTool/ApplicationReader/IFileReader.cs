@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using DtmAuditTool.Common;
+
+namespace DtmAuditTool.ApplicationReader
+{
+    public interface IFileReader
+    {
+        List<IAppDtmObject> GetDtmList(string path);
+    }
+}
