@@ -4,9 +4,9 @@ namespace DtmAuditTool.ApplicationReader
     using System.IO;   
     using System.Xml;
 
-    using DtmAuditTool.Common;
-    using DtmAuditTool.Exceptions;
-    using DtmAuditTool.Helpers;
+    using Common;
+    using Exceptions;
+    using Helpers;
 
     using System.Diagnostics.CodeAnalysis;
 

@@ -4,7 +4,7 @@ namespace DtmAuditTool.ApplicationReader
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using DtmAuditTool.Exceptions;
+    using Exceptions;
     using System.Diagnostics.CodeAnalysis;
 
     [ExcludeFromCodeCoverage]

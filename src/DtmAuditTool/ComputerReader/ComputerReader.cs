@@ -1,12 +1,12 @@
 namespace DtmAuditTool.ComputerReader
 {
-    using DtmAuditTool.Common;    
+    using Common;    
     using System;
     using System.IO;
     using System.Xml;
-    using DtmAuditTool.Properties;
+    using Properties;
     using Microsoft.Win32;
-    using DtmAuditTool.Helpers;
+    using Helpers;
     using System.Diagnostics.CodeAnalysis;
 
     [ExcludeFromCodeCoverage]
