@@ -50,7 +50,7 @@ namespace DtmAuditTool.ApplicationReader
 
         public string GetXmlFilePath()
         {
-            return Path.Combine(FileHelper.TempPath, @"ThirdParty\DtmAuditRecord.xml");
+            return Path.Combine(FileHelper.TempPath, "ThirdParty", "DtmAuditRecord.xml");
         }
     }
 }

@@ -19,7 +19,7 @@ namespace DtmAuditTool.ApplicationReader
             var dtmTopologyNode = doc.GetElementsByTagName("DTMTopology")[0];
             FileHelper.CheckXmlNode(dtmTopologyNode, "DTMTopology");
             var dtmRootNodesNode = dtmTopologyNode.FirstChild.FirstChild;
-            FileHelper.CheckXmlNode(dtmTopologyNode, "DTMRootSubNodes");
+            FileHelper.CheckXmlNode(dtmRootNodesNode, "DTMRootSubNodes");
 
             foreach (XmlNode node in dtmRootNodesNode)
             {

@@ -105,7 +105,7 @@ namespace DtmAuditTool.DtmAuditTool
         {
             var auditedDtmList = new List<IAuditedDtmObject>();
             bool dtmCatalogIsInstalled = false;
-            DtmCatalogIsInstalled(out dtmCatalogIsInstalled);
+            computerReader.DtmCatalogIsInstalled(out dtmCatalogIsInstalled);
             if (!dtmCatalogIsInstalled)
             {
                 ApplyDtmCatalogNotInstalledOnDtmObjects(dtmObjInAppList, ref auditedDtmList);
