@@ -34,10 +34,10 @@ namespace DtmAuditTool.ApplicationReader
 
                         if (secondSubSubNode != null)
                         {
-                            foreach (XmlNode node3 in secondSubSubNode)
+                            foreach (XmlNode thirdLevelNode in secondSubSubNode)
                             {
 
-                                dtmList.Add(this.FillDtmObject(node3));
+                                dtmList.Add(this.FillDtmObject(thirdLevelNode));
                             }
                         }
 
